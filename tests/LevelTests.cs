@@ -234,6 +234,9 @@ public class LevelTests
 		Run("hit bus finish", "frame 10");
 		Assert.Equal(10, (follow.position - bus.position).magnitude, 3);
 		Assert.Equal(42, follow.eulerAngles.x, 2);
+		float heading = follow.eulerAngles.y;
+		Run("frame 10");
+		Assert.Equal(5, (follow.eulerAngles.y - heading + 360) % 360, 2);
 	}
 
 	[Fact]
