@@ -451,6 +451,7 @@ public class CarMain : MonoBehaviour
 						this.audio.PlayOneShot(btnaudio);
 					Handheld.SetActivityIndicatorStyle(AndroidActivityIndicatorStyle.Large);
 					Handheld.StartActivityIndicator();
+					Time.timeScale = 1;
 					Application.LoadLevel("Menu");
 					
 					

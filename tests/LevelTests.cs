@@ -117,6 +117,7 @@ public class LevelTests
 		Run("click 930 150", "frame", "click 500 490", "frame");
 		Assert.Equal(2, Printed("ad: heyzap interstitial shown"));
 		Assert.Equal("Menu", Application.loadedLevelName);
+		Assert.Equal(1, Time.timeScale);
 	}
 
 	[Fact]
