@@ -21,11 +21,13 @@ public class checkpoints : MonoBehaviour
 
     void OnTriggerEnter(Collider other)
     {
-        // Both the entering collider and playerTransform must carry the Player tag.
-        if (other.CompareTag("Player") && playerTransform.tag == "Player")
+        // Both the entering collider and playerTransform must carry the Player tag, and this gate
+        // must be the current checkpoint.
+        if (other.CompareTag("Player") && playerTransform.tag == "Player" && transform == playerTransform.GetComponent<player>().checkPointArray[player.currentCheckpoint])
         {
 
             text = true;
+            xpos = 0;
 
             // Steps the shared index and wraps to 0 after the last gate; with 3 gates it runs
             // 0,1,2,0 and currentLap rises on each step from 0 to 1.

@@ -181,7 +181,7 @@ public class LevelTests
 	public void GatesStepTheCheckpointAndLapWrapAfterTheLastAndHighlightTheCurrent()
 	{
 		Play();
-		Run("hit bus gate1", "frame");
+		Run("hit bus gate2", "hit bus gate1", "hit bus gate1", "frame");
 		Assert.Equal((1, 1), (player.currentCheckpoint, player.currentLap));
 		Assert.Equal((0.2f, 0.8f), (Get<Renderer>("gate1").material.color.a, Get<Renderer>("gate2").material.color.a));
 		Assert.Contains(Engine.Drawn, call => call.EndsWith("Checkpoint Cleared"));
