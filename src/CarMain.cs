@@ -148,28 +148,28 @@ public class CarMain : MonoBehaviour
 		{		
 			if(Input.touchCount>0)
 			{
-				foreach(Touch tchh in Input.touches)
+				foreach(Touch touch in Input.touches)
 				{
 					// A pedal registers only on a Stationary touch and stays set until a touch
 					// ends over the same button.
-					if(tchh.phase== TouchPhase.Stationary && accelerator.HitTest(tchh.position))
+					if(touch.phase== TouchPhase.Stationary && accelerator.HitTest(touch.position))
 					{	
 						accelerator.texture = btn_accelerator[1];
                					forwardValue = 1;							
 						
 					}
-					else if(tchh.phase== TouchPhase.Ended && accelerator.HitTest(tchh.position))
+					else if(touch.phase== TouchPhase.Ended && accelerator.HitTest(touch.position))
 					{
 						accelerator.texture = btn_accelerator[0];
                					forwardValue = 0;
 					}
 										
-					if(tchh.phase== TouchPhase.Stationary && brake.HitTest(tchh.position))
+					if(touch.phase== TouchPhase.Stationary && brake.HitTest(touch.position))
 					{	
 						brake.texture = btn_brake[1];
                					reverseValue = 1;
 					}
-					else if(tchh.phase== TouchPhase.Ended && brake.HitTest(tchh.position))
+					else if(touch.phase== TouchPhase.Ended && brake.HitTest(touch.position))
 					{
 						brake.texture = btn_brake[0];
                					reverseValue = 0;
@@ -208,9 +208,9 @@ public class CarMain : MonoBehaviour
 			m_SecondaryCar = m_Car;
 		}
 		m_Car = Car;
-		m_CarSettings = (CarSettings)((CarControl)m_Car).GetComponent(typeof(CarSettings));
-		m_CarCameras = (CarCameras)((CarControl)m_Car).GetComponent(typeof(CarCameras));	
-		m_CarSound = (CarSound)((CarControl)m_Car).GetComponent(typeof(CarSound));
+		m_CarSettings = (CarSettings)m_Car.GetComponent(typeof(CarSettings));
+		m_CarCameras = (CarCameras)m_Car.GetComponent(typeof(CarCameras));	
+		m_CarSound = (CarSound)m_Car.GetComponent(typeof(CarSound));
 		
 		if (MainCamera)
 			MainCamera.Target = m_Car.transform;
@@ -321,8 +321,8 @@ public class CarMain : MonoBehaviour
 		}
 		// Write values to car
 		Car.steerInput = steerValue;
-		Car.motorInput = motor * 1.0f;
-		Car.brakeInput = brake * 1.0f;
+		Car.motorInput = motor;
+		Car.brakeInput = brake;
 		Car.handbrakeInput = handbrake;
 				
 		return brakeRelease;
@@ -381,31 +381,31 @@ public class CarMain : MonoBehaviour
 			GUI.skin = guiSkin;
 			
 			CarControl m_Car = getSelectedCar();
-			Rect rx = ScrRect(0.25f,0.89f,0.35f,0.2f);
+			Rect gaugeRect = ScrRect(0.25f,0.89f,0.35f,0.2f);
 			// Planar speed in m/s from the forward and sideways parts, ignoring vertical motion.
 			float vel = new Vector2(Vector3.Dot(m_Car.rigidbody.velocity, m_Car.transform.forward), Vector3.Dot(m_Car.rigidbody.velocity, m_Car.transform.right)).magnitude;
 			// m/s times 3.6 gives km/h, so 10 m/s shows 36. The mph line below uses 2.237, which
 			// gives 22.
-			GUI.Label(new Rect(rx.x, rx.y, 70, 40), string.Format("{0:0.}", (vel*3.6f)),BigTextStyle);
+			GUI.Label(new Rect(gaugeRect.x, gaugeRect.y, 70, 40), string.Format("{0:0.}", (vel*3.6f)),BigTextStyle);
 			if (m_CarSound)
 			{
 			int gear = m_CarSound.currentGear;
-			string tmp;
+			string gearText;
 			if (gear>0)
-				tmp = gear.ToString();
+				gearText = gear.ToString();
 			else if (gear<0)
-				tmp = "R";
+				gearText = "R";
 			else
-				tmp = "N";			
-			GUI.Label(new Rect(rx.x, rx.y+42, 70, 40), string.Format("{0:0.} mph", (vel*2.237f)),TextStyle);
+				gearText = "N";			
+			GUI.Label(new Rect(gaugeRect.x, gaugeRect.y+42, 70, 40), string.Format("{0:0.} mph", (vel*2.237f)),TextStyle);
 			// Reverse is shown white, forward gears grey and neutral green.
-			GUIBoxedText(new Rect(rx.x-40,rx.y+6,55, 50),string.Format("{0}", tmp),BoxStyle,(gear<0)?Color.white:((gear>0)?new Color(0.6f,0.6f,0.6f):new Color(0,0.5f,0)));
+			GUIBoxedText(new Rect(gaugeRect.x-40,gaugeRect.y+6,55, 50),gearText,BoxStyle,(gear<0)?Color.white:((gear>0)?new Color(0.6f,0.6f,0.6f):new Color(0,0.5f,0)));
 			}
 			else
 			{
 				int gear = m_Car.gearInput;
-				GUI.Label(new Rect(rx.x, rx.y+42, 70, 40), string.Format("{0:0.} mph", (vel*2.237f)),TextStyle);
-				GUIBoxedText(new Rect(rx.x-40,rx.y+6,55, 50),string.Format("{0}", m_Car.getGear() ),BoxStyle,(gear<0)?Color.white:((gear>0)?new Color(0.6f,0.6f,0.6f):new Color(0,0.5f,0)));
+				GUI.Label(new Rect(gaugeRect.x, gaugeRect.y+42, 70, 40), string.Format("{0:0.} mph", (vel*2.237f)),TextStyle);
+				GUIBoxedText(new Rect(gaugeRect.x-40,gaugeRect.y+6,55, 50),m_Car.getGear(),BoxStyle,(gear<0)?Color.white:((gear>0)?new Color(0.6f,0.6f,0.6f):new Color(0,0.5f,0)));
 			}		
 			
 			if(resume == true && missionfailed == false && missionsuccess == false)
