@@ -579,8 +579,8 @@ public class CarMain : MonoBehaviour
 				Time.timeScale = 1;
 				Application.LoadLevel("Menu");
 			}
-			// The failure ad appears only once Timer.a has reached 15.
-			if(Timer.a >= 15 && missionfailed == true && object.Equals(adstatus, true))
+			// The failure ad appears only once Timer.playTime has reached 15.
+			if(Timer.playTime >= 15 && missionfailed == true && object.Equals(adstatus, true))
 			{
 				GoogleMobileAdsDemoScript.ShowInterstitial();
 				adstatus = false;

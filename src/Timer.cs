@@ -18,7 +18,7 @@ public class Timer : MonoBehaviour
  	public static int displayFractionSeconds;
     public string timerText;
     public float timer;
- 	public static float a;
+ 	public static float playTime;
     public GUIStyle timerStyle;
     public Texture timeTexture;
  	public bool ticTic;
@@ -41,8 +41,8 @@ public class Timer : MonoBehaviour
             // Counts down only while CarMain.startTimer is set; the >= 0 check stops it one frame
             // after it goes negative.
             timer -= Time.deltaTime;
-            a += Time.deltaTime;
-            Debug.Log(a);
+            playTime += Time.deltaTime;
+            Debug.Log(playTime);
         
         }
     }

@@ -298,10 +298,10 @@ public class LevelTests
 	public void FailureAdShowsOnlyOnceTimerHasReachedFifteen()
 	{
 		Play();
-		Timer.a = 0;
+		Timer.playTime = 0;
 		Run("hit bus obstacle", "frame 2");
 		Assert.Equal(0, Printed("ad: google interstitial shown"));
-		Timer.a = 15;
+		Timer.playTime = 15;
 		Run("frame 2");
 		Assert.Equal(1, Printed("ad: google interstitial shown"));
 	}
