@@ -27,9 +27,8 @@ public class SmoothFollow : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        var dam = true;
         // cammove picks the mode: true orbits here in Update, false follows in LateUpdate.
-        if (CarMain.cammove == dam)
+        if (CarMain.cammove)
         {
             // Adds 0.5 degrees per frame, so the orbit speed depends on frame rate: at 60 fps a
             // full circle takes 12 seconds.
