@@ -56,14 +56,9 @@ public class checkpoints : MonoBehaviour
 
         }
         {
-
-            {
-                {
-                    var newColor = playerTransform.GetComponent<player>().checkPointArray[player.currentCheckpoint].renderer.material.color;
-                    newColor.a = 0.8f;
-                    playerTransform.GetComponent<player>().checkPointArray[player.currentCheckpoint].renderer.material.color = newColor;
-                }
-            }
+            var newColor = playerTransform.GetComponent<player>().checkPointArray[player.currentCheckpoint].renderer.material.color;
+            newColor.a = 0.8f;
+            playerTransform.GetComponent<player>().checkPointArray[player.currentCheckpoint].renderer.material.color = newColor;
         }
     }
 
