@@ -48,10 +48,10 @@ public class SmoothFollow : MonoBehaviour
     }
     void LateUpdate()
     {
-        // Early out if we don't have a target
         if (!CarMain.cammove)
         {
 
+            // Early out if we don't have a target
             if (!target)
                 return;
 
